@@ -1,6 +1,5 @@
 /* Stand-in for Windows CE's coredll.dll, the device's own library. KernelIoControl answers
-   IOCTL_HAL_GET_DEVICEID with a DEVICE_ID record made from the DEVICE_ID setting: the ID in hex,
-   its first 16 bytes the preset ID, the rest the platform ID. */
+   IOCTL_HAL_GET_DEVICEID with a DEVICE_ID record made from the DEVICE_ID setting (see README). */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>

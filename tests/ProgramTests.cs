@@ -37,9 +37,11 @@ public class ProgramTests
 	[Fact]
 	public void ShowsDeviceIdAndShortcut()
 	{
-		File.WriteAllText(Shortcut, "100#\"\\Program Files\\scan.exe\" -a 1\r\n");
+		File.WriteAllText(Shortcut, "30#\"\\Program Files\\scan.exe\" -a 1");
 		Environment.SetEnvironmentVariable("DEVICE_ID", "00112233445566778899AABBCCDDEEFF0A0B");
-		Assert.Equal(new[] { "33221100-5544-7766-9988-0A0B", @"program: \Program Files\scan.exe", "parametry:  -a 1" }, Run());
+		Assert.Equal(new[] { "33221100-5544-7766-8899-0A0B", @"program: \Program Files\scan.exe", "parametry:  -a 1" }, Run());
+		File.WriteAllText(Shortcut, @"23#\Program Files\scan.exe");
+		Assert.Equal("parametry: ", Run()[2]);
 	}
 
 	[Fact]

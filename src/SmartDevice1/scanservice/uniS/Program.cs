@@ -45,7 +45,7 @@ namespace UniStarter
 				BitConverter.ToInt32(outBuffer, GUID_Offset),
 				BitConverter.ToInt16(outBuffer, GUID_Offset + 4),
 				BitConverter.ToInt16(outBuffer, GUID_Offset + 6),
-				BitConverter.ToInt16(outBuffer, GUID_Offset + 8)));
+				outBuffer[GUID_Offset + 8] << 8 | outBuffer[GUID_Offset + 9]));
 
 			for (int i = Data_Offset; i < Data_Offset + Data_Size; i++)
 			{
@@ -72,11 +72,11 @@ namespace UniStarter
 				MessageBox.Show("blad czytania pliku " + ex.Message);
 				return;	
 			}
-			line = line.Substring(5);
+			line = line.Substring(line.IndexOf('#') + 1).TrimStart('\"');
 			string[] lineP = line.Split('\"');
 			string programPath = lineP[0];
 			MessageBox.Show("program: "+programPath);
-			MessageBox.Show("parametry: "+lineP[1]);
+			MessageBox.Show("parametry: "+(lineP.Length > 1 ? lineP[1] : ""));
 			try{
 				System.Threading.Thread.Sleep(5000);
 			}finally{
