@@ -54,7 +54,7 @@ namespace UniStarter
 			return stringBuilder.ToString();
 		}
 		
-		private static void button1_Click()
+		private static void ShowStartInfo()
 		{
 			Cursor crs = System.Windows.Forms.Cursor.Current;
 			System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
@@ -88,7 +88,7 @@ namespace UniStarter
 		[MTAThread]
 		static void Main()
 		{
-			button1_Click();
+			ShowStartInfo();
 		}
 	}
 }
